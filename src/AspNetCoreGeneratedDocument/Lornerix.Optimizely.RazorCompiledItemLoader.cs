@@ -24,7 +24,7 @@ namespace AspNetCoreGeneratedDocument
  Lornerix.Optimizely.Models.LornerixObject lornerixObject => lornerixObject.AltText,
  Lornerix.Optimizely.Models.Media.LornerixImageMedia imageMedia => imageMedia.AltText,
  Lornerix.Optimizely.Models.Media.LornerixSvgMedia svgMedia => svgMedia.AltText,
- Lornerix.Optimizely.LornerixMedia media => media.AltText,
+ Lornerix.Optimizely.Models.Media.LornerixMedia media => media.AltText,
  _ => null
  };
 
@@ -33,7 +33,7 @@ namespace AspNetCoreGeneratedDocument
  Lornerix.Optimizely.Models.LornerixObject lornerixObject => lornerixObject.Description,
  Lornerix.Optimizely.Models.Media.LornerixImageMedia imageMedia => imageMedia.Description,
  Lornerix.Optimizely.Models.Media.LornerixSvgMedia svgMedia => svgMedia.Description,
- Lornerix.Optimizely.LornerixMedia media => media.Description,
+ Lornerix.Optimizely.Models.Media.LornerixMedia media => media.Description,
  _ => null
  };
 
@@ -42,7 +42,7 @@ namespace AspNetCoreGeneratedDocument
  Lornerix.Optimizely.Models.LornerixObject lornerixObject => lornerixObject.Photographer,
  Lornerix.Optimizely.Models.Media.LornerixImageMedia imageMedia => imageMedia.Photographer,
  Lornerix.Optimizely.Models.Media.LornerixSvgMedia svgMedia => svgMedia.Photographer,
- Lornerix.Optimizely.LornerixMedia media => media.Photographer,
+ Lornerix.Optimizely.Models.Media.LornerixMedia media => media.Photographer,
  _ => null
  };
  }

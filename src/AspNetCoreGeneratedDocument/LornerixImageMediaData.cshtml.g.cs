@@ -56,15 +56,7 @@ using Lornerix.Optimizely.Utility
     ;
     #nullable restore
 #line (15,2)-(15,42) "/Lornerix.Views/Views/Shared/DisplayTemplates/LornerixImageMediaData.cshtml"
-using Lornerix.Optimizely.Models.Models
-
-    #line default
-    #line hidden
-    #nullable disable
-    ;
-    #nullable restore
-#line (16,2)-(16,53) "/Lornerix.Views/Views/Shared/DisplayTemplates/LornerixImageMediaData.cshtml"
-using static Lornerix.Optimizely.Models.Constants.LornerixConstants
+using Lornerix.Optimizely.Models
 
     #line default
     #line hidden

@@ -109,7 +109,7 @@ WriteLiteral("\n\n");
             #line 9 "/Views/Shared/DisplayTemplates/LornerixObject.cshtml"
        // The lambda ignores its parameter and returns the local copy. ViewBag is passed as
        // additional view data, so the template that renders mi receives this view's values.
-       Write(Html.PropertyFor(_ => mi, ViewBag));
+       Write(Html.PropertyFor(_ => mi, (object)ViewBag));
 
             
             #line default
@@ -136,7 +136,7 @@ WriteLiteral("\n\n");
             
             #line 13 "/Views/Shared/DisplayTemplates/LornerixObject.cshtml"
        // Rendered like the image branch, with the same ViewBag handed on.
-       Write(Html.PropertyFor(_ => mv, ViewBag));
+       Write(Html.PropertyFor(_ => mv, (object)ViewBag));
 
             
             #line default
@@ -162,7 +162,7 @@ WriteLiteral("\n\n");
             #line hidden
             
             #line 17 "/Views/Shared/DisplayTemplates/LornerixObject.cshtml"
-       Write(Html.PropertyFor(_ => ms, ViewBag));
+       Write(Html.PropertyFor(_ => ms, (object)ViewBag));
 
             
             #line default

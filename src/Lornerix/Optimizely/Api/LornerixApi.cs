@@ -9,7 +9,6 @@
  */
 using EPiServer.Logging;
 using EPiServer.Security;
-using Lornerix.Optimizely.Controllers;
 using Lornerix.Optimizely.Services;
 using Lornerix.Optimizely.Settings;
 using Microsoft.AspNetCore.Mvc.Rendering;

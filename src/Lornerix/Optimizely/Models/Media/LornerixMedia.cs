@@ -3,6 +3,7 @@
  * uploaded raster image extensions to one type and svg files to the other. Both types add the same
  * editable fields: alt text, description and photographer, shown in that order. The SVG type also
  * serves its own file as its thumbnail and can return its markup as text.
+ * A third, generic type with the same fields takes every other file.
  */
 using EPiServer.Core;
 using EPiServer.DataAnnotations;
@@ -67,6 +68,32 @@ namespace Lornerix.Optimizely.Models.Media
             return sr.ReadToEnd();
         }
 
+        [Display(
+            Name = "Alt text",
+            Order = 10)]
+        public virtual string AltText { get; set; } = string.Empty;
+
+        [Display(
+            Name = "Description",
+            Order = 20)]
+        public virtual string Description { get; set; } = string.Empty;
+
+        [Display(
+            Name = "Photographer",
+            Order = 30)]
+        public virtual string Photographer { get; set; } = string.Empty;
+    }
+
+    /// <summary>
+    /// The generic type for any other file from the library. It has no MediaDescriptor, so it
+    /// takes the extensions that no other media type lists.
+    /// </summary>
+    [ContentType(DisplayName = "LornerixMedia",
+        GUID = "8e0f6a52-3c1d-4b7e-9a45-1f2d6c7b8e90",
+        Description = "Used for other Lornerix file types",
+        Order = 100)]
+    public class LornerixMedia : MediaData
+    {
         [Display(
             Name = "Alt text",
             Order = 10)]
