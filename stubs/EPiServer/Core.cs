@@ -115,6 +115,19 @@ namespace EPiServer.Core
         public override Type PropertyValueType => typeof(string);
     }
 
+    public class PropertyXhtmlString : PropertyData
+    {
+        private XhtmlString? _value;
+
+        public override object? Value
+        {
+            get => _value;
+            set => _value = value as XhtmlString ?? (value == null ? null : new XhtmlString(value.ToString()));
+        }
+
+        public override Type PropertyValueType => typeof(XhtmlString);
+    }
+
     public class PropertyDataCollection : IEnumerable<PropertyData>
     {
         private readonly List<PropertyData> _properties = new();
@@ -149,6 +162,15 @@ namespace EPiServer.Core
     public abstract class ContentData : IContentData
     {
         public PropertyDataCollection Property { get; private set; } = new();
+
+        /// <summary>
+        /// The value of the named property; null when there is no such property.
+        /// </summary>
+        public object? this[string name]
+        {
+            get => Property[name]?.Value;
+            set => (Property[name] ?? throw new KeyNotFoundException(name)).Value = value;
+        }
 
         /// <summary>
         /// Copies fields and properties, so editing the clone leaves the stored item as it was.

@@ -192,7 +192,7 @@ namespace Lornerix.Optimizely.Api
 
                 // .Result blocks the calling thread until the accounts service responds.
                 using (var content = new FormUrlEncodedContent(postData))
-                using (var request = httpClient.PostAsync("https://accounts.lornerix.com/oauth2/token", content))
+                using (var request = httpClient.PostAsync(settings.AccountsBaseUrl.TrimEnd('/') + "/oauth2/token", content))
                 using (var response = request.Result)
                 using (var resContent = response.Content)
                 {
@@ -339,7 +339,7 @@ namespace Lornerix.Optimizely.Api
         public void ReportUsage(int fileId, string pageName, string pageUrl, string userName, bool remove)
         {
             using (var httpClient = new HttpClient())
-            using (var request = new HttpRequestMessage(new HttpMethod("POST"), "https://api.lornerix.com/1/files/multiple/usages"))
+            using (var request = new HttpRequestMessage(new HttpMethod("POST"), _settingsService.GetSettings().ApiBaseUrl.TrimEnd('/') + "/1/files/multiple/usages"))
             {
                 // The anonymous object serialises with these exact property names. removed is sent
                 // as the string "True" or "False". date uses server local time, with day and month

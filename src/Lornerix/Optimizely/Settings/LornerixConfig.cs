@@ -1,6 +1,7 @@
 /*
  * Holds the add-on's configuration values as bound from application settings. The credential
- * strings default to empty; the optional lists and filters stay null when they are absent.
+ * strings default to empty and the two service URLs to the live services; the optional lists
+ * and filters stay null when they are absent.
  */
 namespace Lornerix.Optimizely.Settings;
 
@@ -16,4 +17,6 @@ public class LornerixConfig
     public string? SaveLocation { get; set; }
     public List<string>? AllowedMediaTypes { get; set; }
     public string? FileTypeFilter { get; set; }
+    public string AccountsBaseUrl { get; set; } = "https://accounts.lornerix.com";
+    public string ApiBaseUrl { get; set; } = "https://api.lornerix.com";
 }

@@ -17,7 +17,7 @@ namespace OptimizelyTwelveTest.Features.CustomAdmin
             var adminMenu = new UrlMenuItem(
                 "Lornerix",
                 "/global/cms/admin/csp",
-                "/LornerixAdmin/Index"
+                "/lornerix/settings"
             )
             {
                 IsAvailable = (context) => true,
