@@ -3,6 +3,8 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using EPiServer;
 using EPiServer.Core;
+using EPiServer.Shell.ObjectEditing;
+using Lornerix.Optimizely.Descriptors;
 using Lornerix.Optimizely.Models;
 using Lornerix.Optimizely.References;
 using OptimizelyTwelveTest.Features.Pages;
@@ -56,5 +58,19 @@ public class PropertyTests
         Assert.Equal(page.ContentLink, link.OwnerContentLink);
         Assert.Equal("en", link.OwnerLanguage!.Name);
         Assert.Empty(new LornerixObjectSoftLinkIndexer().ResolveReferences(new LornerixObject { FileId = 0 }, loaded));
+    }
+
+    [Fact]
+    public void EditorDescriptorsPickTheLibraryEditors()
+    {
+        var metadata = new ExtendedMetadata();
+        var image = new CustomImageSelectorDescriptor();
+
+        image.ModifyMetadata(metadata, Array.Empty<Attribute>());
+
+        Assert.Equal("lornerix/Editors/contentReferenceEditor", image.ClientEditingClass);
+        Assert.Equal(new[] { "episerver.core.icontentdata", "episerver.core.imagedata" }, metadata.EditorConfiguration["allowedDndTypes"]);
+        Assert.Equal(true, metadata.EditorConfiguration["addMfMenuItem"]);
+        Assert.Equal("lornerix/Editors/svgSelector", new LornerixSvgEditorDescriptor().ClientEditingClass);
     }
 }
