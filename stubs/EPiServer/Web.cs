@@ -1,8 +1,8 @@
 /*
  * Stand-in for the CMS host's routing and media parts: system root folders, content URLs and
  * routing them back, permanent links, media type lookup by file extension, a content item's own
- * asset folder, serving media blobs at their URLs, and the HTML helpers that page templates call.
- * Everything works over the in-memory content repository.
+ * asset folder, and the HTML helpers that page templates call. Everything works over the
+ * in-memory content repository.
  */
 using System.Linq.Expressions;
 using System.Reflection;
@@ -211,14 +211,11 @@ namespace EPiServer.Web.Routing
             var segments = new List<string>();
             for (var content = target; content != null; content = Parent(content))
             {
-                var prefix = content.ContentLink.Equals(_systemDefinition.GlobalAssetsRoot) ? "globalassets/"
-                    : content.ContentLink.Equals(_systemDefinition.ContentAssetsRoot) ? "contentassets/"
-                    : content.ContentLink.Equals(_systemDefinition.RootPage) ? ""
-                    : null;
+                var prefix = Roots().FirstOrDefault(r => r.Root.Equals(content.ContentLink)).Prefix;
                 if (prefix != null)
                 {
                     // Media end in their file name; pages and folders end in a slash.
-                    var path = "/" + prefix + string.Join("/", segments) + (target is MediaData || segments.Count == 0 ? "" : "/");
+                    var path = "/" + prefix + (prefix.Length > 0 ? "/" : "") + string.Join("/", segments) + (target is MediaData || segments.Count == 0 ? "" : "/");
                     return arguments?.ForceAbsolute == true ? Absolute(path) : path;
                 }
                 segments.Insert(0, Uri.EscapeDataString(content.Name.ToLowerInvariant()));
@@ -233,14 +230,10 @@ namespace EPiServer.Web.Routing
         {
             var segments = url.Path.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
             var current = _systemDefinition.RootPage;
-            if (segments.Count > 0 && segments[0] == "globalassets")
+            var assets = Roots().FirstOrDefault(r => r.Prefix.Length > 0 && segments.FirstOrDefault() == r.Prefix);
+            if (assets.Prefix != null)
             {
-                current = _systemDefinition.GlobalAssetsRoot;
-                segments.RemoveAt(0);
-            }
-            else if (segments.Count > 0 && segments[0] == "contentassets")
-            {
-                current = _systemDefinition.ContentAssetsRoot;
+                current = assets.Root;
                 segments.RemoveAt(0);
             }
 
@@ -256,6 +249,16 @@ namespace EPiServer.Web.Routing
             }
             return _loader.Get<IContent>(current);
         }
+
+        /// <summary>
+        /// The first URL segment of each root folder; the root page has none.
+        /// </summary>
+        private (string Prefix, ContentReference Root)[] Roots() => new[]
+        {
+            ("globalassets", _systemDefinition.GlobalAssetsRoot),
+            ("contentassets", _systemDefinition.ContentAssetsRoot),
+            ("", _systemDefinition.RootPage)
+        };
 
         private string Absolute(string path)
         {
