@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.Extensions.Configuration;
 using Xunit;
 
 namespace Lornerix.Optimizely.Tests;
@@ -27,6 +28,18 @@ public class AccountsTests
         // A key the accounts service never issued gives an empty token; no user is refused.
         Assert.Equal("", await AccessToken("contractor"));
         Assert.Equal(HttpStatusCode.Unauthorized, (await _host.Client(null).GetAsync("/api/lornerix/AccessToken")).StatusCode);
+
+        // An unreachable accounts service gives an empty token too.
+        var configuration = _host.Service<IConfiguration>();
+        configuration["Lornerix:AccountsBaseUrl"] = "http://127.0.0.1:1";
+        try
+        {
+            Assert.Equal("", await AccessToken("contractor"));
+        }
+        finally
+        {
+            configuration["Lornerix:AccountsBaseUrl"] = _host.AccountsUrl;
+        }
     }
 
     [Fact]

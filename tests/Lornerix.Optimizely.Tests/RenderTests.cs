@@ -51,11 +51,14 @@ public class RenderTests
         file.Photographer = "Dee";
         repository.Save(file, SaveAction.Publish, AccessLevel.NoAccess);
         var page = _host.SavePage("Rich text", p => p.MainBody = new XhtmlString(
-            $"<p>Look</p><img src=\"/globalassets/rich.jpg\" data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Old\" data-description=\"Gone\">"));
+            $"<p>Look</p><img src=\"/globalassets/rich.jpg\" data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Old\" data-description=\"Gone\">" +
+            $"<img data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Old\" data-mf-alt=\"Old\"><img data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Mine\" data-mf-alt=\"Old\">"));
 
         var html = await Render(page.ContentLink, "MainBody");
 
-        Assert.Equal($"<p>Look</p><img src=\"/globalassets/rich.jpg\" data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Lighthouse\" data-photographer=\"Dee\">", html.Trim());
+        Assert.Equal($"<p>Look</p><img src=\"/globalassets/rich.jpg\" data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Lighthouse\" data-photographer=\"Dee\">" +
+            $"<img data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Lighthouse\" data-mf-alt=\"Lighthouse\" data-photographer=\"Dee\">" +
+            $"<img data-mf-content-id=\"{file.ContentLink.ID}\" alt=\"Mine\" data-mf-alt=\"Old\" data-photographer=\"Dee\">", html.Trim());
     }
 
     [Fact]

@@ -36,6 +36,8 @@ public class SvgToolTests
         var root = Sanitize("<svg xmlns=\"http://www.w3.org/2000/svg\"><rect x=\"0\" y=\"0\" width=\"41\" height=\"20\"/></svg>");
 
         Assert.Equal("0 0 50 20", (string?)root.Attribute("viewBox"));
+        var offset = Sanitize("<svg xmlns=\"http://www.w3.org/2000/svg\"><rect x=\"-15\" y=\"-15\" width=\"20\" height=\"20\"/></svg>");
+        Assert.Equal("-20 -20 30 30", (string?)offset.Attribute("viewBox"));
     }
 
     [Fact]

@@ -180,53 +180,63 @@ namespace Lornerix.Optimizely.Api
                 return cached.Token;
             }
 
-            using (var httpClient = new HttpClient())
+            // An unreachable service, a timeout or a malformed body is a failure too, so it
+            // yields an empty token instead of escaping to the caller.
+            try
             {
-                var postData = new List<KeyValuePair<string, string>>
+                using (var httpClient = new HttpClient())
                 {
-                    new KeyValuePair<string, string>("grant_type", "refresh_token"),
-                    new KeyValuePair<string, string>("client_id", clientId),
-                    new KeyValuePair<string, string>("client_secret", clientSecret),
-                    new KeyValuePair<string, string>("refresh_token", key)
-                };
-
-                // .Result blocks the calling thread until the accounts service responds.
-                using (var content = new FormUrlEncodedContent(postData))
-                using (var request = httpClient.PostAsync(settings.AccountsBaseUrl.TrimEnd('/') + "/oauth2/token", content))
-                using (var response = request.Result)
-                using (var resContent = response.Content)
-                {
-                    if (!response.IsSuccessStatusCode)
+                    var postData = new List<KeyValuePair<string, string>>
                     {
-                        var statusCode = (int)response.StatusCode;
-                        // RFC 6749 section 5.2 puts only a short code under the "error" property
-                        // on a 4xx response. Read and sanitise it so the log says WHY the grant
-                        // was refused (for example server_unconfigured versus invalid_client).
-                        var oauthError = statusCode >= 400 && statusCode < 500
-                            ? ReadOAuthErrorCode(resContent)
-                            : null;
-                        var errorDetail = oauthError != null ? $", error \"{oauthError}\"" : "";
-                        _logger.Error($"Lornerix token request failed ({statusCode} {response.StatusCode}{errorDetail}) for the refresh key from {keySource}. {TokenFailureHint(statusCode, oauthError, keySource)}");
-                        return "";
-                    }
+                        new KeyValuePair<string, string>("grant_type", "refresh_token"),
+                        new KeyValuePair<string, string>("client_id", clientId),
+                        new KeyValuePair<string, string>("client_secret", clientSecret),
+                        new KeyValuePair<string, string>("refresh_token", key)
+                    };
 
-                    var responseString = resContent.ReadAsStringAsync().Result;
-                    var authResponse = JsonSerializer.Deserialize<AuthResponse>(responseString);
-
-                    if (authResponse == null)
+                    // .Result blocks the calling thread until the accounts service responds.
+                    using (var content = new FormUrlEncodedContent(postData))
+                    using (var request = httpClient.PostAsync(settings.AccountsBaseUrl.TrimEnd('/') + "/oauth2/token", content))
+                    using (var response = request.Result)
+                    using (var resContent = response.Content)
                     {
-                        return "";
-                    }
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            var statusCode = (int)response.StatusCode;
+                            // RFC 6749 section 5.2 puts only a short code under the "error" property
+                            // on a 4xx response. Read and sanitise it so the log says WHY the grant
+                            // was refused (for example server_unconfigured versus invalid_client).
+                            var oauthError = statusCode >= 400 && statusCode < 500
+                                ? ReadOAuthErrorCode(resContent)
+                                : null;
+                            var errorDetail = oauthError != null ? $", error \"{oauthError}\"" : "";
+                            _logger.Error($"Lornerix token request failed ({statusCode} {response.StatusCode}{errorDetail}) for the refresh key from {keySource}. {TokenFailureHint(statusCode, oauthError, keySource)}");
+                            return "";
+                        }
 
-                    var token = authResponse.AccessToken ?? "";
-                    // The expiry is set 10 seconds early so a nearly lapsed token is not handed
-                    // out. For example, expires_in 3600 caches the token for 3590 seconds. A
-                    // missing expires_in becomes 0, which sets the expiry in the past: that token
-                    // is returned once but never served from the cache. A missing access_token is
-                    // cached as an empty string.
-                    _tokenCache[cacheKey] = (token, DateTime.UtcNow.AddSeconds(authResponse.ExpiresIn - 10));
-                    return token;
+                        var responseString = resContent.ReadAsStringAsync().Result;
+                        var authResponse = JsonSerializer.Deserialize<AuthResponse>(responseString);
+
+                        if (authResponse == null)
+                        {
+                            return "";
+                        }
+
+                        var token = authResponse.AccessToken ?? "";
+                        // The expiry is set 10 seconds early so a nearly lapsed token is not handed
+                        // out. For example, expires_in 3600 caches the token for 3590 seconds. A
+                        // missing expires_in becomes 0, which sets the expiry in the past: that token
+                        // is returned once but never served from the cache. A missing access_token is
+                        // cached as an empty string.
+                        _tokenCache[cacheKey] = (token, DateTime.UtcNow.AddSeconds(authResponse.ExpiresIn - 10));
+                        return token;
+                    }
                 }
+            }
+            catch (Exception ex) when (ex is AggregateException || ex is HttpRequestException || ex is JsonException)
+            {
+                _logger.Error($"Lornerix token request failed ({ex.GetBaseException().GetType().Name}) for the refresh key from {keySource}.");
+                return "";
             }
         }
 
@@ -369,7 +379,8 @@ namespace Lornerix.Optimizely.Api
                 using (var response = httpClient.SendAsync(request).Result)
                 using (var content = response.Content)
                 {
-                    var obj = content.ReadAsStringAsync();
+                    var obj = content.ReadAsStringAsync().Result;
+                    response.EnsureSuccessStatusCode();
                     return;
                 }
             }

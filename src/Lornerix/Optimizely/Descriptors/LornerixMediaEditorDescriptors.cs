@@ -27,9 +27,9 @@ namespace Lornerix.Optimizely.Descriptors
     {
         public override void ModifyMetadata(ExtendedMetadata metadata, IEnumerable<Attribute> attributes)
         {
-            base.ModifyMetadata(metadata, attributes);
-
             ClientEditingClass = "lornerix/Editors/contentReferenceEditor";
+
+            base.ModifyMetadata(metadata, attributes);
 
             // The same lower-case type list feeds the allowed, accepted and drag-and-drop
             // settings, so all three checks admit the same content.

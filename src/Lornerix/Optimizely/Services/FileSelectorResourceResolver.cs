@@ -2,12 +2,13 @@
  * Works out the URLs from which the asset picker dialog loads its script and stylesheet. Resolve
  * looks for the file in this module's Scripts/Dialogs folder. FindLocalFile tries each path from
  * CandidatePaths against the CMS composite file provider and then against the content root. A
- * found file becomes a relative URL with a version stamp, while a miss or any exception gives the
- * CDN default. Outside development the result is computed once per resolver instance through the
- * two Lazy fields; in development every property read searches again.
+ * found file becomes the path it was found under with a version stamp, while a miss or any
+ * exception gives the CDN default. Outside development the result is computed once per resolver
+ * instance through the two Lazy fields; in development every property read searches again.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EPiServer.Framework.Hosting;
 using EPiServer.Framework.Modules;
 using Microsoft.AspNetCore.Hosting;
@@ -66,14 +67,13 @@ namespace Lornerix.Optimizely.Services
         {
             try
             {
-                var file = FindLocalFile(DialogFolder + fileName);
-                // The URL holds only the file name, relative to the requesting page, and not the
-                // folder where the file was found. The v value is the file's last-modified time in
-                // UTC ticks, so it changes whenever the file changes.
+                var file = FindLocalFile(DialogFolder + fileName, out var url);
+                // The URL is the path the file was found under. The v value is the file's
+                // last-modified time in UTC ticks, so it changes whenever the file changes.
                 if (file != null)
                 {
                     // Cache busting so the CMS never hands an old build to the dialog.
-                    return "./" + fileName + "?v=" + file.LastModified.UtcTicks;
+                    return url + "?v=" + file.LastModified.UtcTicks;
                 }
             }
             catch (Exception)
@@ -84,10 +84,11 @@ namespace Lornerix.Optimizely.Services
             return defaultUrl;
         }
 
-        private IFileInfo FindLocalFile(string moduleRelativePath)
+        private IFileInfo FindLocalFile(string moduleRelativePath, out string url)
         {
             foreach (var path in CandidatePaths(moduleRelativePath))
             {
+                url = path;
                 // The provider service is fetched again for each path. If no provider is
                 // registered, ?. yields null and the next path is tried; missing files and
                 // directories are skipped.
@@ -98,7 +99,9 @@ namespace Lornerix.Optimizely.Services
                 }
             }
 
-            // Last resort: the module folder under the content root.
+            // Last resort: the module folder under the content root, served by module routing at
+            // the module's own path.
+            url = CandidatePaths(moduleRelativePath).First();
             var fallbackProvider = _services.GetService<IWebHostEnvironment>()?.ContentRootFileProvider;
             // This path is relative to the content root. Null comes back when neither it nor any
             // candidate path exists.

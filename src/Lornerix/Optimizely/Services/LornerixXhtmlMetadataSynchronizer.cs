@@ -132,10 +132,15 @@ public class LornerixXhtmlMetadataSynchronizer : ILornerixXhtmlMetadataSynchroni
         // counts as unedited.
         bool altEditedByEditor = altSnapshot != null
             && !string.Equals(altCurrent ?? "", altSnapshot, StringComparison.Ordinal);
-        // An empty alt in the record leaves the tag's alt as it is rather than removing it.
+        // An empty alt in the record leaves the tag's alt as it is rather than removing it. A
+        // snapshot follows the alt it was taken of, so the next change in the record is synced too.
         if (!altEditedByEditor && values.AltText.Length > 0)
         {
             changed |= Set(attributes, "alt", values.AltText);
+            if (altSnapshot != null)
+            {
+                changed |= Set(attributes, AltSnapshotAttribute, values.AltText);
+            }
         }
 
         // Unlike alt, an empty record value removes these attributes from the tag.

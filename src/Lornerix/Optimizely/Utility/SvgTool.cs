@@ -62,14 +62,15 @@ public class SvgTool
                 {
                     var boundRectangle = calculateBounds(svgText);
                     
-                    // These take the rectangle's X and Y, which become the viewBox min-x and
-                    // min-y.
-                    var boundsWidth = roundedInt(boundRectangle.X, 1);
-                    var boundsHeight = roundedInt(boundRectangle.Y, 1);
+                    // These take the rectangle's X and Y, rounded down so no content is cut off,
+                    // which become the viewBox min-x and min-y; the size reaches from there to the
+                    // rectangle's far edges.
+                    var boundsWidth = -roundedInt(-boundRectangle.X, 1);
+                    var boundsHeight = -roundedInt(-boundRectangle.Y, 1);
                     
                     root.SetAttributeValue( 
                         "viewBox",
-                        $"{boundsWidth} {boundsHeight} {roundedInt(boundRectangle.Width, 1)} {roundedInt(boundRectangle.Height, 1)}"
+                        $"{boundsWidth} {boundsHeight} {roundedInt(boundRectangle.Right - boundsWidth, 1)} {roundedInt(boundRectangle.Bottom - boundsHeight, 1)}"
                     );
                     
                     
