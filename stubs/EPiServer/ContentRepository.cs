@@ -1,8 +1,8 @@
 /*
  * Stand-in for the CMS host: an in-memory content repository. It creates content of the scanned
  * content types, saves copies of what it is given, numbers new items, loads them by reference or
- * lists them by parent. Content types are the classes in the loaded assemblies that carry
- * ContentTypeAttribute.
+ * lists them by parent, and checks the access level that a save asks for. Content types are the
+ * classes in the loaded assemblies that carry ContentTypeAttribute.
  */
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -101,10 +101,19 @@ namespace EPiServer
         }
 
         /// <summary>
-        /// Stores a copy; a new item gets the next id, which is also set on the item passed in.
+        /// Stores a copy; a new item gets the next id, which is also set on the item passed in. An
+        /// access level other than NoAccess must be held by the current principal on the stored
+        /// item, or for a new item on its parent.
         /// </summary>
         public ContentReference Save(IContent content, SaveAction action, AccessLevel access)
         {
+            var securable = _items.GetValueOrDefault(content.ContentLink?.ID ?? 0) ?? _items.GetValueOrDefault(content.ParentLink.ID) ?? content;
+            if (access != AccessLevel.NoAccess && securable is ISecurable item
+                && !item.GetSecurityDescriptor().HasAccess(PrincipalInfo.CurrentPrincipal, access))
+            {
+                throw new AccessDeniedException();
+            }
+
             if (ContentReference.IsNullOrEmpty(content.ContentLink))
             {
                 content.ContentLink = new ContentReference(Interlocked.Increment(ref _lastId));

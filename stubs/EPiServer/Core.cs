@@ -1,9 +1,12 @@
 /*
  * Stand-in for the CMS host: content references, content data with its property collection, and
- * the page, media and folder base types that the add-on derives from or loads. In memory only.
+ * the page, media and folder base types that the add-on derives from or loads, and their access
+ * lists. In memory only.
  */
 using System.Globalization;
+using System.Security.Principal;
 using EPiServer.Framework.Blobs;
+using EPiServer.Security;
 
 namespace EPiServer.Core
 {
@@ -183,8 +186,23 @@ namespace EPiServer.Core
         }
     }
 
-    public abstract class ContentBase : ContentData, IContent
+    public abstract class ContentBase : ContentData, IContent, ISecurable
     {
+        /// <summary>
+        /// Who may do what with this item; every item starts with the same default list.
+        /// </summary>
+        public AccessControlList ACL { get; set; } = new()
+        {
+            ["Everyone"] = AccessLevel.Read,
+            ["CmsEditors"] = AccessLevel.Read | AccessLevel.Edit | AccessLevel.Publish,
+            ["WebEditors"] = AccessLevel.Read | AccessLevel.Edit | AccessLevel.Publish,
+            ["CmsAdmins"] = AccessLevel.FullAccess,
+            ["WebAdmins"] = AccessLevel.FullAccess,
+            ["Administrators"] = AccessLevel.FullAccess
+        };
+
+        public ISecurityDescriptor GetSecurityDescriptor() => ACL;
+
         public ContentReference ContentLink { get; set; } = ContentReference.EmptyReference;
 
         public ContentReference ParentLink { get; set; } = ContentReference.EmptyReference;
@@ -318,5 +336,38 @@ namespace EPiServer.Security
         Edit = 2,
         Publish = 4,
         FullAccess = 63
+    }
+
+    public interface ISecurable
+    {
+        ISecurityDescriptor GetSecurityDescriptor();
+    }
+
+    public interface ISecurityDescriptor
+    {
+        bool HasAccess(IPrincipal principal, AccessLevel access);
+    }
+
+    /// <summary>
+    /// Access levels by role or user name; "Everyone" names every principal. A principal has the
+    /// levels of all the entries that name it together.
+    /// </summary>
+    public class AccessControlList : Dictionary<string, AccessLevel>, ISecurityDescriptor
+    {
+        public bool HasAccess(IPrincipal principal, AccessLevel access)
+        {
+            var granted = this
+                .Where(e => e.Key == "Everyone" || e.Key == principal.Identity?.Name || principal.IsInRole(e.Key))
+                .Aggregate(AccessLevel.NoAccess, (all, e) => all | e.Value);
+            return (granted & access) == access;
+        }
+    }
+
+    public class AccessDeniedException : Exception
+    {
+        public AccessDeniedException()
+            : base("Access was denied")
+        {
+        }
     }
 }

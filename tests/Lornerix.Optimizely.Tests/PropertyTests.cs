@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using EPiServer;
 using EPiServer.Core;
+using EPiServer.Security;
 using EPiServer.Shell.ObjectEditing;
 using Lornerix.Optimizely.Descriptors;
 using Lornerix.Optimizely.Models;
@@ -40,6 +41,12 @@ public class PropertyTests
         Assert.Empty(empty.EnumerateObject());
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/api/lornerix/propertydata?contentId={page.ContentLink.ID}&propertyName=Nope")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/lornerix/propertydata?contentId=987654&propertyName=Media")).StatusCode);
+
+        // A user who may not read the content gets none of it.
+        var hidden = _host.SavePage("Hidden page", p => p.ACL = new AccessControlList { ["CmsEditors"] = AccessLevel.Read });
+        var url = $"/api/lornerix/propertydata?contentId={hidden.ContentLink.ID}&propertyName=Media";
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(url)).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await _host.Client("contractor").GetAsync(url)).StatusCode);
     }
 
     [Fact]

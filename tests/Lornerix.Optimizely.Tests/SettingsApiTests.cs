@@ -24,6 +24,7 @@ public class SettingsApiTests
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         Assert.Equal("editor-server-key", json.GetProperty("key").GetString());
         Assert.Equal("host-sample-client", json.GetProperty("clientId").GetString());
+        Assert.False(json.TryGetProperty("clientSecret", out _));
         Assert.Equal("en", json.GetProperty("lang").GetString());
         Assert.Equal(HttpStatusCode.Unauthorized, (await _host.Client(null).GetAsync("/api/lornerix/Settings")).StatusCode);
     }

@@ -67,6 +67,21 @@ public class UploadTests
     }
 
     [Fact]
+    public async Task UploadIsRefusedAnInternalAddressAndAUserWithoutPublishRights()
+    {
+        _host.Files["inside.jpg"] = _host.Files["contractor.jpg"] = new byte[] { 9 };
+        var inside = Uri.EscapeDataString(_host.FilesUrl.Replace("127.0.0.1", "localhost") + "inside.jpg");
+        var own = Uri.EscapeDataString(_host.FilesUrl + "contractor.jpg");
+
+        var internalAddress = await _host.Client("editor").GetAsync($"/api/lornerix/Upload?imageUrl={inside}&fileName=inside.jpg&pageId=0&fileId=9");
+        var contractor = await _host.Client("contractor").GetAsync($"/api/lornerix/Upload?imageUrl={own}&fileName=contractor.jpg&pageId=0&fileId=9");
+
+        Assert.Contains("not allowed", await internalAddress.Content.ReadAsStringAsync());
+        Assert.Equal(HttpStatusCode.InternalServerError, contractor.StatusCode);
+        Assert.DoesNotContain(_host.Service<InMemoryContentRepository>().All(), c => c.Name is "inside.jpg" or "contractor.jpg");
+    }
+
+    [Fact]
     public async Task MetadataIsReadAndUpdated()
     {
         var answer = await (await Upload("pier.jpg", new byte[] { 7 }, "&altText=Pier")).Content.ReadFromJsonAsync<JsonElement>();
@@ -81,6 +96,10 @@ public class UploadTests
         Assert.Equal("Old pier", read.GetProperty("altText").GetString());
         Assert.Equal("Bo", read.GetProperty("photographer").GetString());
         Assert.Equal("Rain", Load<LornerixImageMedia>(answer).Description);
+
+        var refused = await _host.Client("contractor").PostAsJsonAsync("/api/lornerix/metadata", new { contentId, altText = "Wreck" });
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Equal("Old pier", Load<LornerixImageMedia>(answer).AltText);
     }
 
     [Fact]

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -128,7 +132,6 @@ namespace Lornerix.Optimizely.Api
                 protectedPath = EPiServer.Shell.Paths.ProtectedRootPath,
                 key = apiKey,
                 clientId = settings.ClientId,
-                clientSecret = settings.ClientSecret,
                 limitEmbedType = settings.LimitEmbedType,
                 enableMediaLibraryUpload = settings.EnableMediaLibraryUpload,
                 forceAltText = settings.ForceAltText,
@@ -158,7 +161,7 @@ namespace Lornerix.Optimizely.Api
 
                 if (isPage)
                 {
-                    var url = _urlResolver.GetUrl(new ContentReference(pageId), pageData.Language.Name, new VirtualPathArguments { ForceCanonical = true }) ?? "";
+                    var url = _urlResolver.GetUrl(pageData.ContentLink, pageData.Language.Name, new VirtualPathArguments { ForceCanonical = true }) ?? "";
                     string? uploader = HttpContext?.User?.Identity?.Name;
                     api.ReportUsage(fileId, pageData.Name, url, uploader, false);
                 }
@@ -212,7 +215,7 @@ namespace Lornerix.Optimizely.Api
 
                     if (isPage)
                     {
-                        var url = _urlResolver.GetUrl(new ContentReference(pageId), pageData.Language.Name, new VirtualPathArguments { ForceCanonical = true, ForceAbsolute = true }) ?? "";
+                        var url = _urlResolver.GetUrl(pageData.ContentLink, pageData.Language.Name, new VirtualPathArguments { ForceCanonical = true, ForceAbsolute = true }) ?? "";
                         string? uploader = HttpContext?.User?.Identity?.Name;
                         api.ReportUsage(fileId, pageData.Name, url, uploader, false);
 
@@ -299,7 +302,8 @@ namespace Lornerix.Optimizely.Api
                 }
 
                 //Assign the blob
-                using (var client = new HttpClient())
+                var apiHost = new Uri(settings.ApiBaseUrl).Host;
+                using (var client = new HttpClient(new SocketsHttpHandler { ConnectCallback = (context, token) => ConnectPublicAsync(context, apiHost, token) }))
                 {
                     var contentBytes = await client.GetByteArrayAsync(imageUrl);
 
@@ -327,7 +331,7 @@ namespace Lornerix.Optimizely.Api
                     file.BinaryData = blob;
 
                     //Save it
-                    ContentReference mediaReference = _contentRepository.Save(file, SaveAction.Publish, AccessLevel.NoAccess);
+                    ContentReference mediaReference = _contentRepository.Save(file, SaveAction.Publish, AccessLevel.Publish);
                     var url = _urlResolver.GetUrl(mediaReference);
 
                     return Ok(new { fileId = mediaReference.ID, fileUrl = url, contentId = mediaReference.ToString() });
@@ -424,7 +428,7 @@ namespace Lornerix.Optimizely.Api
                     return BadRequest(new { error = "Content is not a Lornerix media type" });
                 }
 
-                _contentRepository.Save(content, SaveAction.Publish, AccessLevel.NoAccess);
+                _contentRepository.Save(content, SaveAction.Publish, AccessLevel.Publish);
                 return Ok(new { success = true });
             }
             catch (Exception ex)
@@ -481,6 +485,11 @@ namespace Lornerix.Optimizely.Api
                 return NotFound(new { error = "Content not found" });
             }
 
+            if (block is ISecurable securable && !securable.GetSecurityDescriptor().HasAccess(_principalAccessor.Principal, AccessLevel.Read))
+            {
+                return Forbid();
+            }
+
             var property = block?.Property[propertyName];
             if (property == null)
             {
@@ -506,7 +515,7 @@ namespace Lornerix.Optimizely.Api
                 // Create a new folder
                 var folderNew = _contentRepository.GetDefault<ContentFolder>(parentFolder);
                 folderNew.Name = folderName;
-                _contentRepository.Save(folderNew, SaveAction.Publish, AccessLevel.NoAccess);
+                _contentRepository.Save(folderNew, SaveAction.Publish, AccessLevel.Publish);
                 return folderNew.ContentLink;
             }
             if (saveLocation == "page")
@@ -520,13 +529,51 @@ namespace Lornerix.Optimizely.Api
                 if (folder != null) return folder.ContentLink;
                 var folderNew = _contentRepository.GetDefault<ContentFolder>(parentFolder);
                 folderNew.Name = folderName;
-                _contentRepository.Save(folderNew, SaveAction.Publish, AccessLevel.NoAccess);
+                _contentRepository.Save(folderNew, SaveAction.Publish, AccessLevel.Publish);
                 return folderNew.ContentLink;
             }
             else
             {
                 return new ContentReference((int)folderId);
             }
+        }
+
+        /// <summary>
+        /// Connects a download only to a public address, or to the host of the library's own API
+        /// (ApiBaseUrl), so that imageUrl cannot reach this server or its network. The address that
+        /// is connected to is the one checked, so host names and redirects cannot get round it.
+        /// </summary>
+        private static async ValueTask<Stream> ConnectPublicAsync(SocketsHttpConnectionContext context, string trustedHost, CancellationToken token)
+        {
+            var host = context.DnsEndPoint.Host;
+            var addresses = await Dns.GetHostAddressesAsync(host, token).ConfigureAwait(false);
+            var address = addresses.FirstOrDefault(a => string.Equals(host, trustedHost, StringComparison.OrdinalIgnoreCase) || IsPublic(a))
+                ?? throw new HttpRequestException("Downloading from '" + host + "' is not allowed");
+            var socket = new Socket(SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
+            try
+            {
+                await socket.ConnectAsync(address, context.DnsEndPoint.Port, token).ConfigureAwait(false);
+                return new NetworkStream(socket, ownsSocket: true);
+            }
+            catch
+            {
+                socket.Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// False for loopback, private, link-local, shared, multicast and unspecified addresses.
+        /// </summary>
+        private static bool IsPublic(IPAddress address)
+        {
+            if (address.IsIPv4MappedToIPv6) address = address.MapToIPv4();
+            if (IPAddress.IsLoopback(address) || address.IsIPv6LinkLocal || address.IsIPv6SiteLocal || address.IsIPv6UniqueLocal || address.IsIPv6Multicast) return false;
+            var bytes = address.GetAddressBytes();
+            if (bytes.Length == 16) return !address.Equals(IPAddress.IPv6Any);
+            return !(bytes[0] == 0 || bytes[0] == 10 || bytes[0] == 127 || bytes[0] >= 224
+                || (bytes[0] == 169 && bytes[1] == 254) || (bytes[0] == 172 && (bytes[1] & 0xF0) == 16)
+                || (bytes[0] == 192 && bytes[1] == 168) || (bytes[0] == 100 && (bytes[1] & 0xC0) == 64));
         }
     }
 
