@@ -107,8 +107,8 @@ namespace EPiServer
         /// </summary>
         public ContentReference Save(IContent content, SaveAction action, AccessLevel access)
         {
-            var securable = _items.GetValueOrDefault(content.ContentLink?.ID ?? 0) ?? _items.GetValueOrDefault(content.ParentLink.ID) ?? content;
-            if (access != AccessLevel.NoAccess && securable is ISecurable item
+            if (access != AccessLevel.NoAccess
+                && (_items.GetValueOrDefault(content.ContentLink?.ID ?? 0) ?? _items.GetValueOrDefault(content.ParentLink.ID) ?? content) is ISecurable item
                 && !item.GetSecurityDescriptor().HasAccess(PrincipalInfo.CurrentPrincipal, access))
             {
                 throw new AccessDeniedException();
