@@ -33,14 +33,14 @@ public class SvgTool
     {
         RectangleF bounds = RectangleF.Empty;
 
-        using (var svgStream = new Svg.Skia.SKSvg())
+        using (var svg = new Svg.Skia.SKSvg())
         {
-            svgStream.FromSvg(fileContent);
+            svg.FromSvg(fileContent);
 
-            if (svgStream.Picture == null)
+            if (svg.Picture == null)
                 throw new SvgException("Svg content error.");
 
-            var cullRect = svgStream.Picture.CullRect;
+            var cullRect = svg.Picture.CullRect;
             bounds = RectangleF.FromLTRB(cullRect.Left, cullRect.Top, cullRect.Right, cullRect.Bottom);
         }
 
@@ -65,12 +65,12 @@ public class SvgTool
                     // These take the rectangle's X and Y, rounded down so no content is cut off,
                     // which become the viewBox min-x and min-y; the size reaches from there to the
                     // rectangle's far edges.
-                    var boundsWidth = -roundedInt(-boundRectangle.X, 1);
-                    var boundsHeight = -roundedInt(-boundRectangle.Y, 1);
+                    var minX = -roundedInt(-boundRectangle.X, 1);
+                    var minY = -roundedInt(-boundRectangle.Y, 1);
                     
                     root.SetAttributeValue( 
                         "viewBox",
-                        $"{boundsWidth} {boundsHeight} {roundedInt(boundRectangle.Right - boundsWidth, 1)} {roundedInt(boundRectangle.Bottom - boundsHeight, 1)}"
+                        $"{minX} {minY} {roundedInt(boundRectangle.Right - minX, 1)} {roundedInt(boundRectangle.Bottom - minY, 1)}"
                     );
                     
                     

@@ -12,7 +12,7 @@ namespace Lornerix.Optimizely.Utility;
 public static class XhtmlStringLornerixExtensions
 {
     /// <summary>
-    /// Syncs <c>mf-alt-text</c>, <c>mf-description</c>, and <c>mf-photographer</c> on
+    /// Syncs <c>alt</c>, <c>data-description</c>, and <c>data-photographer</c> on
     /// Lornerix <c>img</c> tags from the linked content.
     /// </summary>
     public static XhtmlString WithLornerixMetadata(this XhtmlString xhtmlString)
