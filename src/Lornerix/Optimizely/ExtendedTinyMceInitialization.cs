@@ -28,8 +28,8 @@ namespace Lornerix.Optimizely
             context.Services
                 .Configure<TinyMceConfiguration>(config => {
                     // The toolbar entry must match the external plugin name for its button to
-                    // appear; the discard just drops the chain's return value.
-                    var _ = config.Default()
+                    // appear.
+                    config.Default()
                             .AddExternalPlugin("mfinsertmedia", "/ClientResources/Scripts/mfselector/tinymce.selector.js")
                             .AppendToolbar("mfinsertmedia")
                             .AddPlugin("wordcount code");

@@ -39,9 +39,7 @@ public class PropertyImageMedia : PropertyLongString
                 return null;
             }
 
-            LornerixImageMediaData mediaData =
-                JsonSerializer.Deserialize<LornerixImageMediaData>(json, LornerixJson.Options);
-            return mediaData;
+            return JsonSerializer.Deserialize<LornerixImageMediaData>(json, LornerixJson.Options);
         }
         set 
         {

@@ -36,8 +36,7 @@ public class PropertyLornerix : PropertyLongString
                 return null;
             }
 
-            LornerixObject lornerixObject = JsonSerializer.Deserialize<LornerixObject>(json, LornerixJson.Options);
-            return lornerixObject;
+            return JsonSerializer.Deserialize<LornerixObject>(json, LornerixJson.Options);
         }
         set 
         {

@@ -36,9 +36,7 @@ public class PropertySvgMedia : PropertyLongString
                 return null;
             }
 
-            LornerixSvgMediaData mediaData =
-                JsonSerializer.Deserialize<LornerixSvgMediaData>(json, LornerixJson.Options);
-            return mediaData;
+            return JsonSerializer.Deserialize<LornerixSvgMediaData>(json, LornerixJson.Options);
         }
         set 
         {

@@ -36,9 +36,7 @@ public class PropertyVideoMedia : PropertyLongString
                 return null;
             }
 
-            LornerixVideoMediaData mediaData =
-                JsonSerializer.Deserialize<LornerixVideoMediaData>(json, LornerixJson.Options);
-            return mediaData;
+            return JsonSerializer.Deserialize<LornerixVideoMediaData>(json, LornerixJson.Options);
         }
         set 
         {

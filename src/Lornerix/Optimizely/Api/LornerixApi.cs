@@ -379,7 +379,7 @@ namespace Lornerix.Optimizely.Api
                 using (var response = httpClient.SendAsync(request).Result)
                 using (var content = response.Content)
                 {
-                    var obj = content.ReadAsStringAsync().Result;
+                    _ = content.ReadAsStringAsync().Result;
                     response.EnsureSuccessStatusCode();
                     return;
                 }

@@ -17,34 +17,34 @@ namespace Lornerix.Optimizely.Utility
             // Stays empty when all six members are null, so callers get "" rather than null.
             var output = "";
 
-            if ((data.Class) != null)
+            if (data.Class != null)
             {
                 // Each pair starts with a space, so a Width of 300 and a Title of "A&B" give `
                 // width="300" title="A&amp;B"`.
                 output += $" class=\"{EncodeAttributeValue(data.Class)}\"";
             }
 
-            if ((data.Width) != null)
+            if (data.Width != null)
             {
                 output += $" width=\"{EncodeAttributeValue(data.Width)}\"";
             }
 
-            if ((data.Height) != null)
+            if (data.Height != null)
             {
                 output += $" height=\"{EncodeAttributeValue(data.Height)}\"";
             }
 
-            if ((data.AltText) != null)
+            if (data.AltText != null)
             {
                 output += $" alt=\"{EncodeAttributeValue(data.AltText)}\"";
             }
 
-            if ((data.Title) != null)
+            if (data.Title != null)
             {
                 output += $" title=\"{EncodeAttributeValue(data.Title)}\"";
             }
 
-            if ((data.Css) != null)
+            if (data.Css != null)
             {
                 output += $" style=\"{EncodeAttributeValue(data.Css)}\"";
             }
